@@ -1093,7 +1093,10 @@ namespace BriraLia.CalveBex
             }
 
             // The manager and grid rows are removed at the same index, which keeps PointList and
-            // the grid rows aligned. All index-based access depends on that alignment.
+            // the grid rows aligned. All index-based access depends on that alignment, so the
+            // current cell is cleared first: removing its row would otherwise enter a cell, and
+            // show its point, while the two are out of step.
+            PointsDataGridView.CurrentCell = null;
             recordingGroupMgr.RemoveRecordingPoint(selectedIndex);
             PointsDataGridView.Rows.RemoveAt(selectedIndex);
 
