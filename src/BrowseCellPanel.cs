@@ -82,7 +82,7 @@ namespace BriraLia.CalveBex
             this.textBox.ForeColor = !this.textEditValid ? Color.Firebrick : SystemColors.WindowText;
             base.OnPaint(e);
 
-            this.textBox.Left = this.Left;
+            this.textBox.Left = 0;
             this.textBox.Width = this.Width - ButtonWidth;
             // The text box takes the full width minus the 22-pixel button, and the button sits
             // directly after it.
