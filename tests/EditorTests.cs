@@ -142,6 +142,24 @@ public class EditorTests : IDisposable
     }
 
     [Fact]
+    public void TheValueToRecordIsTypedOrBrowsedInItsEditControl()
+    {
+        Grid.CurrentCell = Grid.Rows[0].Cells[2];
+        var editControl = (BrowseCellEditControl)Grid.EditingControl;
+        editControl.Controls.OfType<TextBox>().Single().Text = "Application.PLC_PRG.xPumpOn";
+        Assert.Equal("Application.PLC_PRG.xPumpOn", group.Mapping(ParameterEditData.ValueToRecordParameterId));
+
+        Host.WhenDialogOpens("Variables", browser =>
+        {
+            browser.Controls.OfType<ListBox>().Single().SelectedIndex = 0;
+            browser.DialogResult = DialogResult.OK;
+        });
+        editControl.Controls.OfType<Button>().Single().PerformClick();
+        Assert.Equal("Application.PLC_PRG.rTemperature", group.Mapping(ParameterEditData.ValueToRecordParameterId));
+        Assert.Equal("Application.PLC_PRG.rTemperature", Grid.Rows[0].Cells[2].Value);
+    }
+
+    [Fact]
     public void EnabledAndFailedTakeBoolVariablesOnly()
     {
         Grid.Rows[0].Cells[3].Value = "Application.PLC_PRG.xPumpOn";
@@ -204,20 +222,11 @@ public class EditorTests : IDisposable
     [Fact]
     public void TheColourIsPickedInTheColourDialog()
     {
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
+        Host.WhenDialogOpens("Recording Point Color", picker =>
         {
-            var picker = Application.OpenForms.OfType<PointColorPicker>().FirstOrDefault();
-            if (picker == null || !picker.Visible)
-            {
-                return;
-            }
-
-            timer.Stop();
-            picker.SelectedColor = RecordingGroupMgr.ColorTypes[3];
+            ((PointColorPicker)picker).SelectedColor = RecordingGroupMgr.ColorTypes[3];
             Host.Control<Button>(picker, "OK").PerformClick();
-        };
-        timer.Start();
+        });
         Host.Control<Button>(form, "ParamExtraEditControl1").PerformClick();
         Assert.Equal("3", group.Value(ParameterEditData.ReportColorParameterId));
         Assert.Equal("Blue (3)", Host.Control<TextBox>(form, "ParamEditControl1").Text);

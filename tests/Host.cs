@@ -100,6 +100,22 @@ internal static class Host
         return form;
     }
 
+    /// <summary>Answers the next dialog with this title once it shows.</summary>
+    internal static void WhenDialogOpens(string title, Action<Form> answer)
+    {
+        var timer = new Timer { Interval = 50 };
+        timer.Tick += (sender, e) =>
+        {
+            var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.Text == title && open.Visible);
+            if (dialog != null)
+            {
+                timer.Stop();
+                answer(dialog);
+            }
+        };
+        timer.Start();
+    }
+
     internal static T Control<T>(Control parent, string name) where T : Control
     {
         return (T)parent.Controls.Find(name, true).Single();
