@@ -43,7 +43,7 @@ internal static class Program
         }
 
         ComponentManager.Singleton.RaiseAllSystemInstancesCreated();
-        SystemInstances.Engine.Projects.OpenProject("Example");
+        SystemInstances.Engine.Projects.OpenProject();
         var plc = Objects.AddObject(Handle, Guid.Empty, Guid.NewGuid(), new DeviceObject(new DeviceIdentification(4096, "PLC")), "PLC", -1);
         Objects.AddObject(Handle, plc, Guid.NewGuid(), new ApplicationObject(), "Application", -1);
         var languageModel = (LanguageModelManager)SystemInstances.LanguageModelMgr;

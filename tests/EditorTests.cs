@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using BriraLia.BriraLiaRecordingPoint;
 using BriraLia.CalveBex;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Online;
 using _3S.CoDeSys.Core.Printing;
 using _3S.CoDeSys.DeviceEditor;
@@ -15,15 +16,15 @@ using Xunit;
 public class EditorTests : IDisposable
 {
     private const int Descriptor = ParameterEditData.DescriptorParameterId;
-    private readonly PSNode_ group;
+    private readonly PSNode group;
     private readonly Form form;
 
     public EditorTests()
     {
         Host.OpenProject();
         Host.Add("PLC", "10D5 0081", "DataRecording");
-        group = new PSNode_(Host.Add("DataRecording", "10D5 0082", "Group"));
-        form = Host.OpenEditor(group.Node);
+        group = Host.Add("DataRecording", "10D5 0082", "Group");
+        form = Host.OpenEditor(group);
     }
 
     private DataGridView Grid => Host.Grid(form);
@@ -55,7 +56,7 @@ public class EditorTests : IDisposable
     [Fact]
     public void AFailedLoadReportsItAndGivesNoPage()
     {
-        var device = (IDeviceObject)group.Node.Object;
+        var device = (IDeviceObject)group.Object;
         var editor = new EditorFactory().Create(device, device.Connectors[0], null);
         editor.ConnectorEditorFrame = new ConnectorEditorFrame(device);
         editor.ConnectorId = 99;
@@ -70,8 +71,8 @@ public class EditorTests : IDisposable
         Host.Click(form, "AddToolStripButton");
         Assert.Equal(2, Grid.RowCount);
         Assert.Equal("Point2", Grid.Rows[1].Cells[1].Value);
-        Assert.Equal("2", group.Value(ParameterEditData.PointCountParameterId));
-        Assert.Equal("\"Point2\"", group.Value(Descriptor + 1));
+        Assert.Equal("2", Host.Value(group, ParameterEditData.PointCountParameterId));
+        Assert.Equal("\"Point2\"", Host.Value(group, Descriptor + 1));
     }
 
     [Fact]
@@ -96,9 +97,9 @@ public class EditorTests : IDisposable
         Grid.CurrentCell = Grid.Rows[1].Cells[0];
         Host.Click(form, "RemoveToolStripButton");
         Assert.Equal(new object[] { "Point1", "Point3" }, Grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[1].Value));
-        Assert.Equal("\"Point3\"", group.Value(Descriptor + 1));
-        Assert.Equal("Application.PLC_PRG.rTemperature", group.Mapping(ParameterEditData.ValueToRecordParameterId + 1));
-        Assert.Equal("2", group.Value(ParameterEditData.PointCountParameterId));
+        Assert.Equal("\"Point3\"", Host.Value(group, Descriptor + 1));
+        Assert.Equal("Application.PLC_PRG.rTemperature", Host.Mapping(group, ParameterEditData.ValueToRecordParameterId + 1));
+        Assert.Equal("2", Host.Value(group, ParameterEditData.PointCountParameterId));
 
         // The new third point's default name is taken, so it gets the next free one.
         Host.Click(form, "AddToolStripButton");
@@ -117,14 +118,14 @@ public class EditorTests : IDisposable
     public void RenamingWritesTheNameAndADuplicateIsRefused()
     {
         Grid.Rows[0].Cells[1].Value = "Inlet";
-        Assert.Equal("\"Inlet\"", group.Value(Descriptor));
+        Assert.Equal("\"Inlet\"", Host.Value(group, Descriptor));
         Assert.Equal("Inlet", Host.Control<Label>(form, "PointNameLabel").Text);
 
         Host.Click(form, "AddToolStripButton");
         Grid.Rows[1].Cells[1].Value = "Inlet";
         Assert.Equal("Warning: Recording point names must be unique.", Host.LastMessage);
         Assert.Equal("Point2", Grid.Rows[1].Cells[1].Value);
-        Assert.Equal("\"Point2\"", group.Value(Descriptor + 1));
+        Assert.Equal("\"Point2\"", Host.Value(group, Descriptor + 1));
     }
 
     [Fact]
@@ -132,7 +133,7 @@ public class EditorTests : IDisposable
     {
         Host.LanguageModel.FinishLibraryLoading();
         Grid.Rows[0].Cells[2].Value = "Application.PLC_PRG.rTemperature";
-        Assert.Equal("Application.PLC_PRG.rTemperature", group.Mapping(ParameterEditData.ValueToRecordParameterId));
+        Assert.Equal("Application.PLC_PRG.rTemperature", Host.Mapping(group, ParameterEditData.ValueToRecordParameterId));
         Assert.True(((CellCustomisation)Grid.Rows[0].Cells[2].Tag).Valid);
         Assert.Equal(string.Empty, Grid.Rows[0].Cells[1].ToolTipText);
 
@@ -147,7 +148,7 @@ public class EditorTests : IDisposable
         Grid.CurrentCell = Grid.Rows[0].Cells[2];
         var editControl = (BrowseCellEditControl)Grid.EditingControl;
         editControl.Controls.OfType<TextBox>().Single().Text = "Application.PLC_PRG.xPumpOn";
-        Assert.Equal("Application.PLC_PRG.xPumpOn", group.Mapping(ParameterEditData.ValueToRecordParameterId));
+        Assert.Equal("Application.PLC_PRG.xPumpOn", Host.Mapping(group, ParameterEditData.ValueToRecordParameterId));
 
         Host.WhenDialogOpens("Variables", browser =>
         {
@@ -155,7 +156,7 @@ public class EditorTests : IDisposable
             browser.DialogResult = DialogResult.OK;
         });
         editControl.Controls.OfType<Button>().Single().PerformClick();
-        Assert.Equal("Application.PLC_PRG.rTemperature", group.Mapping(ParameterEditData.ValueToRecordParameterId));
+        Assert.Equal("Application.PLC_PRG.rTemperature", Host.Mapping(group, ParameterEditData.ValueToRecordParameterId));
         Assert.Equal("Application.PLC_PRG.rTemperature", Grid.Rows[0].Cells[2].Value);
     }
 
@@ -163,12 +164,12 @@ public class EditorTests : IDisposable
     public void EnabledAndFailedTakeBoolVariablesOnly()
     {
         Grid.Rows[0].Cells[3].Value = "Application.PLC_PRG.xPumpOn";
-        Assert.Equal("Application.PLC_PRG.xPumpOn", group.Mapping(ParameterEditData.EnabledParameterId));
+        Assert.Equal("Application.PLC_PRG.xPumpOn", Host.Mapping(group, ParameterEditData.EnabledParameterId));
 
         Grid.Rows[0].Cells[4].Value = "Application.PLC_PRG.rTemperature";
         Assert.Equal("Warning: Enabled and Failed take a BOOL variable only.", Host.LastMessage);
         Assert.Equal("FALSE", Grid.Rows[0].Cells[4].Value);
-        Assert.Equal(string.Empty, group.Mapping(ParameterEditData.FailedParameterId));
+        Assert.Equal(string.Empty, Host.Mapping(group, ParameterEditData.FailedParameterId));
     }
 
     [Fact]
@@ -176,11 +177,11 @@ public class EditorTests : IDisposable
     {
         Grid.Rows[0].Cells[3].Value = "Application.PLC_PRG.xPumpOn";
         Grid.Rows[0].Cells[3].Value = "true";
-        Assert.Equal("Application.E_DRM.GVL.gxAlwaysTrue", group.Mapping(ParameterEditData.EnabledParameterId));
+        Assert.Equal("Application.E_DRM.GVL.gxAlwaysTrue", Host.Mapping(group, ParameterEditData.EnabledParameterId));
 
         Grid.Rows[0].Cells[4].Value = "Application.PLC_PRG.xPumpOn";
         Grid.Rows[0].Cells[4].Value = "FALSE";
-        Assert.Equal(string.Empty, group.Mapping(ParameterEditData.FailedParameterId));
+        Assert.Equal(string.Empty, Host.Mapping(group, ParameterEditData.FailedParameterId));
         Assert.Equal("FALSE", Grid.Rows[0].Cells[4].Value);
 
         // A literal that is not the column's default tells the user the default and keeps it.
@@ -202,7 +203,7 @@ public class EditorTests : IDisposable
         Host.Control<TextBox>(form, "ParamEditControl1").Focus();
         Application.DoEvents();
         var startId = ((ParameterEditData)textBox.Tag).ParameterStartId;
-        Assert.Equal(stored, group.Value(startId));
+        Assert.Equal(stored, Host.Value(group, startId));
         Assert.Equal(message, Host.LastMessage);
     }
 
@@ -212,11 +213,11 @@ public class EditorTests : IDisposable
         var startupMessage = Host.Control<TextBox>(form, "ParamEditControl7");
         Assert.False(startupMessage.Visible);
         Host.Control<ComboBox>(form, "ParamEditControl2").SelectedItem = "Hour meter";
-        Assert.Equal("1", group.Value(ParameterEditData.OutputFormatTypeParameterId));
+        Assert.Equal("1", Host.Value(group, ParameterEditData.OutputFormatTypeParameterId));
         Assert.True(startupMessage.Visible);
 
         Host.Control<ComboBox>(form, "ParamEditControl3").SelectedItem = "Minutes";
-        Assert.Equal("1", group.Value(ParameterEditData.HourMeterScaleTypeParameterId));
+        Assert.Equal("1", Host.Value(group, ParameterEditData.HourMeterScaleTypeParameterId));
     }
 
     [Fact]
@@ -228,7 +229,7 @@ public class EditorTests : IDisposable
             Host.Control<Button>(picker, "OK").PerformClick();
         });
         Host.Control<Button>(form, "ParamExtraEditControl1").PerformClick();
-        Assert.Equal("3", group.Value(ParameterEditData.ReportColorParameterId));
+        Assert.Equal("3", Host.Value(group, ParameterEditData.ReportColorParameterId));
         Assert.Equal("Blue (3)", Host.Control<TextBox>(form, "ParamEditControl1").Text);
         Assert.Equal(Color.FromArgb(unchecked((int)0xFF0000FF)), Host.Control<Panel>(form, "ColorPanel1").BackColor);
     }
@@ -295,22 +296,5 @@ public class EditorTests : IDisposable
 
         // A point takes 8 parameter rows and 3 IO rows with their titles and headers.
         Assert.Equal(2, pages);
-    }
-
-    /// <summary>The group device under test and its connector's parameters.</summary>
-    private sealed class PSNode_
-    {
-        public PSNode_(_3S.CoDeSys.Core.Objects.PSNode node)
-        {
-            Node = node;
-        }
-
-        public _3S.CoDeSys.Core.Objects.PSNode Node { get; }
-
-        public string Value(long id) => Parameter(id).Value;
-
-        public string Mapping(long id) => Parameter(id).Mapping;
-
-        private IParameter Parameter(long id) => ((IDeviceObject)Node.Object).Connectors[0].HostParameterSet.GetParameter(id);
     }
 }

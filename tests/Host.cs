@@ -43,7 +43,7 @@ internal static class Host
     /// <summary>A new project holding PLC / Application, with the libraries still loading.</summary>
     internal static void OpenProject()
     {
-        SystemInstances.Engine.Projects.OpenProject("Test");
+        SystemInstances.Engine.Projects.OpenProject();
         var plc = Objects.AddObject(Handle, Guid.Empty, Guid.NewGuid(), new DeviceObject(new DeviceIdentification(4096, "PLC")), "PLC", -1);
         Objects.AddObject(Handle, plc, Guid.NewGuid(), new ApplicationObject(), "Application", -1);
         LanguageModel.PendingLibrariesInLoadQueue = 1;
@@ -72,7 +72,7 @@ internal static class Host
 
     internal static string Value(PSNode device, long parameterId)
     {
-        return ((IDeviceObject)device.Object).Connectors.Select(connector => connector.HostParameterSet.GetParameter(parameterId)).First(parameter => parameter != null).Value;
+        return ((IDeviceObject)device.Object).Connectors[0].HostParameterSet.GetParameter(parameterId).Value;
     }
 
     internal static string Mapping(PSNode device, long parameterId)

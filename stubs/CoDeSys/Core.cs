@@ -67,15 +67,12 @@ namespace _3S.CoDeSys.Core
 
     public class Project : IProject
     {
-        public Project(int handle, string name)
+        public Project(int handle)
         {
             Handle = handle;
-            Name = name;
         }
 
         public int Handle { get; }
-
-        public string Name { get; }
     }
 
     public class Projects
@@ -87,10 +84,10 @@ namespace _3S.CoDeSys.Core
         public event PrimaryProjectSwitchedEventHandler PrimaryProjectSwitched;
 
         /// <summary>Host side: opens a new, empty project and makes it the primary one.</summary>
-        public IProject OpenProject(string name)
+        public IProject OpenProject()
         {
             var oldProject = PrimaryProject;
-            var project = new Project(++lastHandle, name);
+            var project = new Project(++lastHandle);
             ((ObjectManager)SystemInstances.ObjectMgr).CreateProject(project.Handle);
             PrimaryProject = project;
             PrimaryProjectSwitched?.Invoke(oldProject, project);

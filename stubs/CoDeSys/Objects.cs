@@ -144,12 +144,6 @@ namespace _3S.CoDeSys.Core.Objects
 
     public class ProjectClosingEventArgs : EventArgs
     {
-        public ProjectClosingEventArgs(int projectHandle)
-        {
-            ProjectHandle = projectHandle;
-        }
-
-        public int ProjectHandle { get; }
     }
 
     public interface IObjectManager
@@ -191,7 +185,7 @@ namespace _3S.CoDeSys.Core.Objects
         {
             foreach (var open in projects.Keys.ToList())
             {
-                ProjectClosing?.Invoke(this, new ProjectClosingEventArgs(open));
+                ProjectClosing?.Invoke(this, new ProjectClosingEventArgs());
                 projects.Remove(open);
             }
 

@@ -11,12 +11,6 @@ namespace _3S.CoDeSys.Core.Online
 {
     public class OnlineEventArgs : EventArgs
     {
-        public OnlineEventArgs(Guid objectGuid)
-        {
-            ObjectGuid = objectGuid;
-        }
-
-        public Guid ObjectGuid { get; }
     }
 
     public interface IOnlineDevice
@@ -62,14 +56,14 @@ namespace _3S.CoDeSys.Core.Online
         public void Login(Guid objectGuid)
         {
             ((OnlineDevice)GetOnlineDevice(objectGuid)).IsConnected = true;
-            AfterDeviceLogin?.Invoke(this, new OnlineEventArgs(objectGuid));
+            AfterDeviceLogin?.Invoke(this, new OnlineEventArgs());
         }
 
         /// <summary>Host side: logs out of the PLC device.</summary>
         public void Logout(Guid objectGuid)
         {
             ((OnlineDevice)GetOnlineDevice(objectGuid)).IsConnected = false;
-            AfterDeviceLogout?.Invoke(this, new OnlineEventArgs(objectGuid));
+            AfterDeviceLogout?.Invoke(this, new OnlineEventArgs());
         }
     }
 }
