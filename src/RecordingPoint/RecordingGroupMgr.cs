@@ -50,7 +50,7 @@ namespace BriraLia.BriraLiaRecordingPoint
 
         private readonly int connectorId;
 
-        private List<RecordingPoint> points;
+        private ReadOnlyCollection<RecordingPoint> points;
 
         public RecordingGroupMgr(IConnectorEditorFrame frame, int connectorId)
         {
@@ -100,7 +100,7 @@ namespace BriraLia.BriraLiaRecordingPoint
         /// The points, read from the connector when first asked for; a missing connector or
         /// parameter throws here.
         /// </summary>
-        public ReadOnlyCollection<RecordingPoint> PointList => (this.points ?? (this.points = this.ReadPoints())).AsReadOnly();
+        public ReadOnlyCollection<RecordingPoint> PointList => this.points ?? (this.points = this.ReadPoints());
 
         public void AddRecordingPoint(string name)
         {
@@ -344,7 +344,7 @@ namespace BriraLia.BriraLiaRecordingPoint
             this.points = null;
         }
 
-        private List<RecordingPoint> ReadPoints()
+        private ReadOnlyCollection<RecordingPoint> ReadPoints()
         {
             var count = int.Parse(this.GetParameter(ParameterEditData.PointCountParameterId, 0).Value, CultureInfo.InvariantCulture);
             var list = new List<RecordingPoint>();
@@ -362,7 +362,7 @@ namespace BriraLia.BriraLiaRecordingPoint
                 list.Add(point);
             }
 
-            return list;
+            return list.AsReadOnly();
         }
 
         private RecordingPointParameter ReadParameter(int startId, int index)
