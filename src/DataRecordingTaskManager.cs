@@ -34,10 +34,8 @@ namespace BriraLia.CalveBex
             var node = projectStructure.GetNodes().FirstOrDefault(n => n.ObjectGuid == e.ObjectGuid);
             if(node == null) return;
             var ipsNode = node.GetNodes().FirstOrDefault(IsDataRecordingNode);
-            // On a device update, objects are refreshed without renaming. The unit node itself is
-            // passed as the group, so the parent and grandparent steps act on the device and the
-            // level above it.
-            if (ipsNode != null) RefreshAllDataRecordingObjects(ipsNode, false);
+            // On a device update, objects are refreshed without renaming, through the unit's first group.
+            if (ipsNode != null) RefreshAllDataRecordingObjects(ipsNode.GetNodes().FirstOrDefault(IsDataRecordingGroupNode), false);
         }
 
         #endregion

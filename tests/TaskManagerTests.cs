@@ -100,16 +100,15 @@ public class TaskManagerTests
     }
 
     [Fact]
-    public void ADeviceUpdateOfATopLevelPlcLeavesTheGeneratedObjectsAsTheyAre()
+    public void ADeviceUpdateOfThePlcRegeneratesTheProgramsWithoutRenaming()
     {
-        // The unit is passed on as the group, so the refresh would act on the level above the
-        // PLC, and there is none.
         Host.Add("PLC", "10D5 0081", "DataRecording");
         Host.Add("DataRecording", "10D5 0082", "Group");
-        var program = Host.Find("PRG_GROUP_1").ObjectGuid;
+        Host.Objects.RemoveObject(Host.Handle, Host.Find("PRG_GROUP_1").ObjectGuid);
         Host.DeviceManager.RaiseDeviceUpdated(Host.Handle, Host.Find("PLC").ObjectGuid);
-        Assert.Equal(program, Host.Find("PRG_GROUP_1").ObjectGuid);
-        Assert.Null(Host.LastMessage);
+        Assert.NotNull(Host.Find("PRG_GROUP_1"));
+        Assert.Equal(new[] { "PRG_GROUP_1" }, Task.POUs.Select(pou => pou.Name));
+        Assert.NotNull(Host.Find("Group_1"));
     }
 
     [Fact]
