@@ -69,10 +69,8 @@ namespace BriraLia.CalveBex
 
                 try
                 {
-                    // A null cell value is never overwritten, and identical text is not written
-                    // again.
-                    if (dataGrid.Rows[this.rowIndex].Cells[dataGrid.SelectedCells[0].ColumnIndex].Value != null &&
-                        dataGrid.Rows[this.rowIndex].Cells[dataGrid.SelectedCells[0].ColumnIndex].Value.ToString() !=
+                    // Identical text is not written again; a null cell value is overwritten.
+                    if (dataGrid.Rows[this.rowIndex].Cells[dataGrid.SelectedCells[0].ColumnIndex].Value?.ToString() !=
                         this.Value)
                     {
                         dataGrid.Rows[this.rowIndex].Cells[dataGrid.SelectedCells[0].ColumnIndex].Value = this.Value;

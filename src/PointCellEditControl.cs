@@ -47,8 +47,8 @@ namespace BriraLia.CalveBex
                 // cell of the editing row gets the value.
                 if (EditingControlDataGridView.SelectedCells.Count != 1) return;
                 // Compares as text and writes only on a difference, which avoids redundant cell
-                // updates; a null cell value would throw here.
-                if (EditingControlDataGridView.Rows[rowIndex].Cells[EditingControlDataGridView.SelectedCells[0].ColumnIndex].Value.ToString() !=
+                // updates; a null cell value is overwritten.
+                if (EditingControlDataGridView.Rows[rowIndex].Cells[EditingControlDataGridView.SelectedCells[0].ColumnIndex].Value?.ToString() !=
                     Value)
                 {
                     EditingControlDataGridView.Rows[rowIndex].Cells[
