@@ -78,14 +78,15 @@ namespace BriraLia.CalveBex
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            // The indicator area is twice the clip height plus one; for example, a clip height of
+            // The indicator area is twice the panel height plus one; for example, a height of
             // 21 gives 44, and adding 8 padding on each side puts the text box 60 pixels in.
-            var colorboxIndicatorWidth = (e.ClipRectangle.Height + 1) * 2;
+            var colorboxIndicatorWidth = (this.ClientRectangle.Height + 1) * 2;
             var debinandlabPadding = colorboxIndicatorWidth + ColorBoxPadding * 2;
-            this.textBox.Left = this.Left + debinandlabPadding;
+            this.textBox.Left = debinandlabPadding;
             this.textBox.Width = this.Width - debinandlabPadding;
-            // All sizes come from the clip rectangle, not from the panel bounds.
-            var backgroundRectangle = new System.Drawing.Rectangle(e.ClipRectangle.X, e.ClipRectangle.Y, debinandlabPadding, e.ClipRectangle.Height);
+            // All sizes come from the panel bounds, not from the clip rectangle of a partial
+            // repaint.
+            var backgroundRectangle = new System.Drawing.Rectangle(this.ClientRectangle.X, this.ClientRectangle.Y, debinandlabPadding, this.ClientRectangle.Height);
 
             // Fill the background
             var backgroundBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Window);
