@@ -532,9 +532,9 @@ namespace BriraLia.CalveBex
                     if (GetUnsignedIntegerLimits(dataTypeRange, out lowLimit, out highLimit) &&
                         uint.TryParse(parameterValue, out usintValue))
                     {
-                        // USINT values are checked against the parsed range. If there is no range,
-                        // the whole uint span is allowed. A malformed range rejects every value.
-                        validType = usintValue >= lowLimit && usintValue <= highLimit;
+                        // USINT values are checked against the parsed range and never exceed 255,
+                        // with or without a range. A malformed range rejects every value.
+                        validType = usintValue >= lowLimit && usintValue <= highLimit && usintValue <= byte.MaxValue;
                     }
                     break;
                 case "REAL":
@@ -1174,15 +1174,15 @@ namespace BriraLia.CalveBex
         {
             Collection<ParameterEditData> parameterEditList = recordingGroupMgr.GetParameterEditList(index, true);
 
-            // A change in parameter count means the cached controls no longer match, so the edit
-            // controls are dropped from the panel and rebuilt. Only combo boxes and text boxes are
-            // removed here.
+            // A change in parameter count means the cached controls no longer match, so every
+            // control but the point name label is dropped from the panel and rebuilt. The list is
+            // copied first, since removing a control while enumerating the panel skips the next.
             if (parameterEditList.Count != paramLabels.Count)
             {
                 paramLabels.Clear();
                 paramControls.Clear();
 
-                foreach (var control in RightHandPanel.Controls.Cast<Control>().Where(control => control != null && (control is ComboBox || control is TextBox)))
+                foreach (var control in RightHandPanel.Controls.Cast<Control>().Where(control => control != null && control != PointNameLabel).ToList())
                 {
                     RightHandPanel.Controls.Remove(control);
                 }
