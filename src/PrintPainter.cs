@@ -130,9 +130,10 @@ namespace BriraLia.CalveBex
 		{
 			// Each call prints one page and resumes from currentPointIndex, currentParameterIndex
 			// and resumeIoMapping, which the previous call left behind. Printing counts as
-			// complete only once the last point's IO mapping section has printed in full. Every
-			// early break leaves this false, so another page is requested.
-			bool isPrintingCompleted = false;
+			// complete once the last point's IO mapping section has printed in full, or at once
+			// when there is no point. Every early break leaves this false, so another page is
+			// requested.
+			bool isPrintingCompleted = this.recordingGroupMgr.PointList.Count == 0;
 			nConsumedHeight = 0;
 
 			// determine row height
@@ -271,7 +272,9 @@ namespace BriraLia.CalveBex
 				// This section is always three rows: RecordingPointInfo, PointEnabledInfo and
 				// PointFailedInfo.
 				nextParameterIndex = this.PrintIoMappingParameters(printContext, pointIndex, rowsPerPage, ref consumedHeight, ref rowCount, ref point);
-				this.resumeIoMapping = rowCount >= rowsPerPage;
+				// Only a section cut off at the page end resumes on the next page; one that ends on
+				// the last row is done, and the next point starts with its configuration.
+				this.resumeIoMapping = nextParameterIndex < finalParameterIndex;
 			}
 
 			// check if all parameters were printed

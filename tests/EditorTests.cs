@@ -297,4 +297,21 @@ public class EditorTests : IDisposable
         // A point takes 8 parameter rows and 3 IO rows with their titles and headers.
         Assert.Equal(2, pages);
     }
+
+    [Fact]
+    public void APointEndingOnThePagesLastRowLeavesTheNextPointWholeForTheNextPage()
+    {
+        var printable = (IPrintableEx)form.Controls[0];
+        using (var bitmap = new Bitmap(850, 1100))
+        using (var graphics = Graphics.FromImage(bitmap))
+        {
+            printable.CreatePrintPainter(0, 0).PrintPage(new PrintContext(graphics, new Rectangle(0, 0, 750, 10000)), out var onePoint);
+            Host.Click(form, "AddToolStripButton");
+            var painter = printable.CreatePrintPainter(0, 0);
+            var page = new PrintContext(graphics, new Rectangle(0, 0, 750, onePoint));
+            Assert.True(painter.PrintPage(page, out var first));
+            Assert.False(painter.PrintPage(page, out var second));
+            Assert.Equal(new[] { onePoint, onePoint }, new[] { first, second });
+        }
+    }
 }
