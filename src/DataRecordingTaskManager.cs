@@ -736,6 +736,9 @@ namespace BriraLia.CalveBex
 
         private void PrimaryProjectSwitched(IProject oldProject, IProject newProject)
         {
+            // The old project's structure is left, so that its changes no longer edit the primary one.
+            var oldStructure = oldProject == null ? null : ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(oldProject.Handle);
+            if (oldStructure != null) oldStructure.Changed -= ProjectStructureChanged;
             if (newProject == null) return;
             var projectStructure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(newProject.Handle);
             // Unsubscribing before subscribing keeps a single subscription when the same project

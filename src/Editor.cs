@@ -77,10 +77,11 @@ namespace BriraLia.CalveBex
                 this.page.SetEditor();
             }
 
-            // A false result drops the page, so Pages returns an empty array and the next Reload
-            // builds a new page.
+            // A false result disposes and drops the page, so Pages returns an empty array and the
+            // next Reload builds a new page.
             if (!this.page.Reload())
             {
+                this.page.Dispose();
                 this.page = null;
             }
         }

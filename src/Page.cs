@@ -779,7 +779,7 @@ namespace BriraLia.CalveBex
                 .FirstOrDefault(colorType => colorType.EnumValue == colorNumber.ToString(CultureInfo.InvariantCulture))
                 ?? RecordingGroupMgr.ColorTypes[0];
 
-            var colorDialog = new PointColorPicker { SelectedColor = defaultColor };
+            using var colorDialog = new PointColorPicker { SelectedColor = defaultColor };
 
             if (colorDialog.ShowDialog() != DialogResult.OK)
                 return;

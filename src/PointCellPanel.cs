@@ -89,11 +89,11 @@ namespace BriraLia.CalveBex
             var backgroundRectangle = new System.Drawing.Rectangle(this.ClientRectangle.X, this.ClientRectangle.Y, debinandlabPadding, this.ClientRectangle.Height);
 
             // Fill the background
-            var backgroundBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Window);
+            using var backgroundBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Window);
             e.Graphics.FillRectangle(backgroundBrush, new System.Drawing.Rectangle(backgroundRectangle.X, backgroundRectangle.Y, backgroundRectangle.Width, backgroundRectangle.Height));
 
             // Draw the top border line
-            var borderPen = new System.Drawing.Pen(System.Drawing.SystemColors.AppWorkspace);
+            using var borderPen = new System.Drawing.Pen(System.Drawing.SystemColors.AppWorkspace);
             // The top border is drawn one pixel above the rectangle and the bottom border on its
             // last row.
             var borderLinePoint1 = new System.Drawing.Point(backgroundRectangle.X, backgroundRectangle.Y - 1);
@@ -109,7 +109,7 @@ namespace BriraLia.CalveBex
             var cylinderRect = new System.Drawing.Rectangle(backgroundRectangle.X + ImageSize + ColorBoxPadding, backgroundRectangle.Y + ColorBoxPadding, colorboxIndicatorWidth - ImageSize, backgroundRectangle.Height - (ColorBoxPadding * 2));
 
             // Fill the color box with the point color
-            var spotBrush = new System.Drawing.SolidBrush(this.PointColor);
+            using var spotBrush = new System.Drawing.SolidBrush(this.PointColor);
             // The colour box starts after the 16-pixel image slot plus padding; with a 44-pixel
             // indicator it is 28 wide, and a height of 21 leaves it 5 high.
             e.Graphics.FillRectangle(spotBrush, cylinderRect);

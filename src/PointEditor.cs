@@ -429,11 +429,11 @@ namespace BriraLia.CalveBex
 			base.Paint(graphics, clipBounds, cellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts);
 
 			// draw margin cell
-			var backgroundBrush = new SolidBrush(SystemColors.Window);
+			using var backgroundBrush = new SolidBrush(SystemColors.Window);
 			// The margin lies outside the bounds passed to base.Paint, so it is cleared here and
 			// given its own top and bottom border lines.
 			graphics.FillRectangle(backgroundBrush, new Rectangle(marginCellBounds.X, marginCellBounds.Y, marginCellBounds.Width, marginCellBounds.Height));
-			var borderPen = new Pen(SystemColors.AppWorkspace);
+			using var borderPen = new Pen(SystemColors.AppWorkspace);
 			Point p1 = new Point(marginCellBounds.X, marginCellBounds.Y - 1);
 			Point p2 = new Point(marginCellBounds.X + marginCellBounds.Width, marginCellBounds.Y - 1);
 			graphics.DrawLine(borderPen, p1, p2);
@@ -458,7 +458,8 @@ namespace BriraLia.CalveBex
 			// and 17 shorter than its area. A 22-pixel row gives a 28 x 5 swatch ending at 52 of
 			// the 60-pixel margin.
 			Rectangle colorCellBounds = new Rectangle(marginCellBounds.X + 16 + 8, marginCellBounds.Y + 8, color_cell_width - 16, marginCellBounds.Height - 16 - 1);
-			graphics.FillRectangle(new SolidBrush(color), colorCellBounds);
+			using var colorBrush = new SolidBrush(color);
+			graphics.FillRectangle(colorBrush, colorCellBounds);
 			p1 = new Point(colorCellBounds.X, colorCellBounds.Y);
 			p2 = new Point(colorCellBounds.X + colorCellBounds.Width, colorCellBounds.Y);
 			var p3 = new Point(colorCellBounds.X + colorCellBounds.Width, colorCellBounds.Y + colorCellBounds.Height);

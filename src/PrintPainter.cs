@@ -137,7 +137,7 @@ namespace BriraLia.CalveBex
 			nConsumedHeight = 0;
 
 			// determine row height
-			Font font = new Font(FontFamily, FontSize, FontStyle.Bold);
+			using Font font = new Font(FontFamily, FontSize, FontStyle.Bold);
 			// Row height is two and a half font heights plus one pixel, in integer arithmetic. A
 			// font height of 13 gives 26 + 6 + 1 = 33.
 			rowHeight = 2 * font.Height + (font.Height / 2) + 1;
@@ -407,8 +407,8 @@ namespace BriraLia.CalveBex
 		private void PrintSectionColumnHeaders(IPrintContext printContext, bool configSection, ref int consumedHeight, ref Point point, ref int rowCount)
 		{
 			// header font
-			Font headerFont = new Font(FontFamily, FontSize, FontStyle.Underline);
-			SolidBrush brush = new SolidBrush(SystemColors.WindowText);
+			using Font headerFont = new Font(FontFamily, FontSize, FontStyle.Underline);
+			using SolidBrush brush = new SolidBrush(SystemColors.WindowText);
 			if (configSection)
 			{
 				// configuration column headers
@@ -451,8 +451,8 @@ namespace BriraLia.CalveBex
 		private void PrintSectionTitle(IPrintContext printContext, bool configSection, int pointIndex, ref int rowCount, ref int consumedHeight, ref Point point)
 		{
 			// title font
-			Font titleFont = new Font(FontFamily, FontSize, FontStyle.Bold);
-			SolidBrush brush = new SolidBrush(SystemColors.WindowText);
+			using Font titleFont = new Font(FontFamily, FontSize, FontStyle.Bold);
+			using SolidBrush brush = new SolidBrush(SystemColors.WindowText);
 			// A section resuming mid-way, with currentParameterIndex above zero, gets a continued
 			// suffix. Points are numbered from 1, so index 0 prints as point 1.
 			string continued = this.currentParameterIndex > 0 ? string.Format(CultureInfo.InvariantCulture, " ({0})", Properties.Resources.Continued) : string.Empty;
@@ -471,8 +471,8 @@ namespace BriraLia.CalveBex
 		/// <param name="parameterEditData">ParameterEditData to print at specified point</param>
 		private void PrintConfigPointParameter(IPrintContext printContext, Point point, ParameterEditData parameterEditData)
 		{
-			SolidBrush brush = new SolidBrush(SystemColors.WindowText);
-			Font font = new Font(FontFamily, FontSize);
+			using SolidBrush brush = new SolidBrush(SystemColors.WindowText);
+			using Font font = new Font(FontFamily, FontSize);
 			for (int i = 0; i < this.configColumnOffsets.Length; i++)
 			{
 				// X runs as in the column headers, so each value lines up under its header. The
@@ -508,8 +508,8 @@ namespace BriraLia.CalveBex
 		/// <param name="recordingPointParameter">RecordingPointParameter to print at specified point</param>
 		private void PrintIoMappingParameter(IPrintContext printContext, Point point, RecordingPointParameter recordingPointParameter)
 		{
-			SolidBrush brush = new SolidBrush(SystemColors.WindowText);
-			Font font = new Font(FontFamily, FontSize);
+			using SolidBrush brush = new SolidBrush(SystemColors.WindowText);
+			using Font font = new Font(FontFamily, FontSize);
 			for (int i = 0; i < this.mappingColumnOffsets.Length; i++)
 			{
 				point.X += this.mappingColumnOffsets[i];
