@@ -42,8 +42,10 @@ namespace BriraLia.CalveBex
             }
 
             // The edit control writes its text into the selected cell, so this cell is selected
-            // first; the manager and default come before the text, so that setting it checks it.
+            // first, and the control is given its grid, which a new control may not have yet; the
+            // manager and default come before the text, so that setting it checks it.
             this.Selected = true;
+            editControl.EditingControlDataGridView = this.DataGridView;
             editControl.GroupRecordingPointMgr = cellCustomisation.GroupRecordingPointMgr;
             editControl.DefaultValue = cellCustomisation.DefaultValue;
             editControl.Value = this.Value.ToString();

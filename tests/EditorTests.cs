@@ -163,6 +163,10 @@ public class EditorTests : IDisposable
     [Fact]
     public void EnabledAndFailedTakeBoolVariablesOnly()
     {
+        // Entering the cell gives its new edit control the cell's TRUE, with no error.
+        Grid.CurrentCell = Grid.Rows[0].Cells[3];
+        Assert.Null(Host.LastMessage);
+
         Grid.Rows[0].Cells[3].Value = "Application.PLC_PRG.xPumpOn";
         Assert.Equal("Application.PLC_PRG.xPumpOn", Host.Mapping(group, ParameterEditData.EnabledParameterId));
 
